@@ -25,8 +25,8 @@ class Handler(BaseHTTPRequestHandler):
                 return data
 
     def do_GET(self):
-        path = os.path.join(folder, self.path[len("/documents/"):])
-        if not self.path.startswith("/documents/") or not os.path.isfile(path):
+        path = os.path.join(folder, os.path.basename(self.path))
+        if not os.path.isfile(path):
             return self.answer(404)
         with open(path, "rb") as f:
             self.answer(200, f.read())

@@ -12,7 +12,7 @@ tmux new-session -d "mono-service --no-daemon -d:/ -l:$T/lock $PWD/001_LandaDorE
 pass=0; fail=0
 check() { if eval "$2" >/dev/null 2>&1; then echo "ok: $1"; pass=$((pass+1)); else echo "FAIL: $1"; fail=$((fail+1)); fi; }
 api() { curl -si "http://localhost:2150/ikc/signer$1" > $T/out; }
-sign() { api "?baseadress=http://127.0.0.1:$1/documents/&documents=a.txt,b.txt&pin=$2&xlong=$3"; }
+sign() { api "?baseadress=http://127.0.0.1:$1/${4-documents/}&documents=a.txt,b.txt&pin=$2&xlong=$3"; }
 verify() { openssl cms -verify -inform DER -binary -noverify -content $D/$1 -in $2/$1.p7s -out /dev/null; }
 for i in $(seq 60); do api && break; sleep 1; done
 check "the service starts the host, not the excluded copy" 'pgrep -f KamuSMHost.exe && ! pgrep -f vshost'
@@ -27,6 +27,8 @@ sign 8089 0000 false
 check "a wrong PIN gives its error" 'grep -q "Wrong PIN" $T/out'
 sign 8089 1234 true
 check "xlong leaves both signatures on the server" 'verify a.txt $D && verify b.txt $D'
+rm $D/*.p7s; sign 8089 1234 true ""
+check "xlong with a root base address" 'verify a.txt $D && verify b.txt $D'
 sign 8090 1234 true
 check "xlong refused by the server gives a logged error" 'grep -q " 500 " $T/out && grep -q "SignDocument exception" "$K/KamuSMHost.log"'
 kill $(cat $T/lock)

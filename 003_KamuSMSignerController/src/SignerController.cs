@@ -47,7 +47,7 @@ namespace KamuSMSignerController
                 {
                     using (var client = new HttpClient())
                     {
-                        string UrlBase = baseadress.Split(new string[] { new Uri(baseadress).AbsolutePath }, StringSplitOptions.None)[0];
+                        string UrlBase = new Uri(baseadress).GetLeftPart(UriPartial.Authority);
                         client.BaseAddress = new Uri(UrlBase);
                         client.DefaultRequestHeaders.Accept.Clear();
                         client.DefaultRequestHeaders.Accept.Add(
