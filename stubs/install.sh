@@ -6,8 +6,8 @@ cd "$(dirname "$0")/.."
 P="/Program Files (x86)/UBYS/UBYSHost/Projects"
 W='C:\Program Files (x86)\UBYS\UBYSHost\Projects'
 mkdir -p "$P/KamuSM"
-cp 002_KamuSMHost/bin/Debug/net48/* "$P/KamuSM"
-cp 003_KamuSMSignerController/bin/Debug/net48/* "$P/KamuSM"
+cp KamuSMHost/bin/Debug/net48/* "$P/KamuSM"
+cp KamuSMSignerController/bin/Debug/net48/* "$P/KamuSM"
 ln -sfn / /C:
 ln -sfn "$P" '/C:\Program Files (x86)\UBYS\UBYSHost\\Projects'
 cd "$P/KamuSM"

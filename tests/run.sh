@@ -8,7 +8,7 @@ cp "$K/KamuSMHost.exe" "$K/KamuSMHost.vshost.exe"; rm -f "$K/KamuSMHost.log"
 python3 stubs/erms.py 8089 $D & E=$!
 python3 -m http.server 8090 --bind 127.0.0.1 --directory $T & H=$!
 trap 'kill $E $H $(cat $T/lock 2>/dev/null) 2>/dev/null' EXIT
-tmux new-session -d "mono-service --no-daemon -d:/ -l:$T/lock $PWD/001_LandaDorESignService/bin/Debug/net48/ESignService.exe"
+tmux new-session -d "mono-service --no-daemon -d:/ -l:$T/lock $PWD/LandaDor.ESignService/bin/Debug/net48/ESignService.exe"
 pass=0; fail=0
 check() { if eval "$2" >/dev/null 2>&1; then echo "ok: $1"; pass=$((pass+1)); else echo "FAIL: $1"; fail=$((fail+1)); fi; }
 api() { curl -si "http://localhost:2150/ikc/signer$1" > $T/out; }
