@@ -32,7 +32,7 @@ namespace KamuSMSignerController
             }
             catch(Exception ex)
             {
-                throw new ArgumentException((ex.InnerException ?? ex).Message.ToString());
+                throw new ArgumentException((ex.InnerException ?? ex).Message);
             }
 
             if (xlong)
@@ -55,15 +55,15 @@ namespace KamuSMSignerController
                         HttpResponseMessage response = client.PostAsJsonAsync("ERMS/Sign/esign/ConvertToXLong", signedDocs).Result;
                         if (!response.IsSuccessStatusCode)
                         {
-                            LOGGER.Debug(response.Content.ReadAsStringAsync().Result.ToString());
+                            LOGGER.Debug(response.Content.ReadAsStringAsync().Result);
                             throw new Exception(response.ReasonPhrase);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    LOGGER.Debug("SignDocument exception"+ex.Message.ToString());
-                    throw new Exception(ex.Message.ToString());
+                    LOGGER.Debug("SignDocument exception"+ex.Message);
+                    throw new Exception(ex.Message);
                 }
             }
 

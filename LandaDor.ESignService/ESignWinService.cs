@@ -76,7 +76,7 @@ namespace LandaDor.ESignService
 
         private void process_Exited(object sender, EventArgs e)
         {
-            var process = ((Process)sender);
+            var process = (Process)sender;
             process.Refresh();
         }
 
