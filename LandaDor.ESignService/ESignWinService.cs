@@ -40,7 +40,7 @@ namespace LandaDor.ESignService
 
         private void startProcesses()
         {
-            var projectsUbysPath = Directory.GetDirectories("C:\\Program Files (x86)\\UBYS\\UBYSHost\\\\Projects");
+            var projectsUbysPath = Directory.GetDirectories("C:\\Program Files (x86)\\UBYS\\UBYSHost\\Projects");
             var excludedExtensions = ConfigurationManager.AppSettings["ExcludedExtensions"].Split(new char[] { ',' });
 
             if (projectsUbysPath != null && projectsUbysPath.Length > 0)

@@ -9,7 +9,7 @@ mkdir -p "$P/KamuSM"
 cp KamuSMHost/bin/Debug/net48/* "$P/KamuSM"
 cp KamuSMSignerController/bin/Debug/net48/* "$P/KamuSM"
 ln -sfn / /C:
-ln -sfn "$P" '/C:\Program Files (x86)\UBYS\UBYSHost\\Projects'
+ln -sfn "$P" "/$W"
 cd "$P/KamuSM"
 ln -sfn / C:
 ln -sfn .. "$W"
